@@ -1,0 +1,22 @@
+namespace SOLDANO.Properties
+{
+    /// <summary>
+    /// Strongly typed access to Properties/Resources.resx.
+    /// </summary>
+    internal class Resources
+    {
+        private static global::System.Resources.ResourceManager resourceMan;
+
+        internal static global::System.Resources.ResourceManager ResourceManager
+        {
+            get
+            {
+                if (resourceMan == null)
+                    resourceMan = new global::System.Resources.ResourceManager("SOLDANO.Properties.Resources", typeof(Resources).Assembly);
+                return resourceMan;
+            }
+        }
+
+        internal static global::System.Drawing.Icon logoicon => (global::System.Drawing.Icon)ResourceManager.GetObject("logoicon");
+    }
+}
