@@ -22,8 +22,8 @@ public class LicenseDetailsResult
 
 public static class LicenseApiClient
 {
-    // Merkezi Lisans API Adresi
-    public const string BaseApiUrl = "http://203.0.113.10:5001";
+    // Merkezi Lisans API Adresi (SOLDANO_API_URL ortam değişkeni başka bir adres verebilir)
+    public static readonly string BaseApiUrl = Environment.GetEnvironmentVariable("SOLDANO_API_URL") ?? "http://203.0.113.10:5001";
 
     // Statik HttpClient: Bellek sızıntısını önlemek için.
     private static readonly HttpClient Http = new HttpClient
