@@ -239,9 +239,13 @@ WITH NAME = N'{escapedDbNameStr} Backup',
                             }
 
                             // A database counts as done only when the backup file exists
-                            // afterwards. If the file is missing, the database lands in neither
-                            // the successful nor the failed list.
-                            if (File.Exists(backupFile))
+                            // afterwards. If the file is missing, the database counts as failed.
+                            if (!File.Exists(backupFile))
+                            {
+                                NotifyError(dbName + " veritabanı yedek dosyası bulunamadı: " + backupFile);
+                                result.FailedDatabases.Add(dbName + " (Yedek dosyası oluşturulamadı)");
+                            }
+                            else
                             {
                                 // Opens its own short connection. A null result, from any error,
                                 // puts entries under the "Genel" folder.
@@ -743,7 +747,7 @@ WITH NAME = N'{escapedDbNameStr} Backup',
             {
                 using (Ping ping = new Ping())
                 {
-                    PingReply reply = ping.Send("8.8.8.8", 1500);
+                    PingReply reply = ping.Send(Environment.GetEnvironmentVariable("SOLDANO_PING_HOST") ?? "8.8.8.8", 1500);
                     if (reply.Status == IPStatus.Success)
                         return true;
                 }
@@ -754,7 +758,8 @@ WITH NAME = N'{escapedDbNameStr} Backup',
             {
                 using (TcpClient client = new TcpClient())
                 {
-                    IAsyncResult result = client.BeginConnect("203.0.113.10", 5001, null, null);
+                    Uri api = new Uri(LicenseApiClient.BaseApiUrl);
+                    IAsyncResult result = client.BeginConnect(api.Host, api.Port, null, null);
                     bool success = result.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(3));
                     if (success && client.Connected)
                     {
@@ -767,5 +772,15 @@ WITH NAME = N'{escapedDbNameStr} Backup',
 
             return false;
         }
+    }
+
+    public class BackupResult
+    {
+        public bool IsSuccess { get; set; }
+        public string Message { get; set; } = "";
+        public List<string> SuccessfulDatabases { get; set; } = new List<string>();
+        public List<string> FailedDatabases { get; set; } = new List<string>();
+        public List<string> CreatedFiles { get; set; } = new List<string>();
+        public int FailedUploadsCount { get; set; }
     }
 }

@@ -112,8 +112,8 @@ namespace SOLDANO
 
                 if (result == DialogResult.Yes)
                 {
-                    // Devam et (Async çağır)
-                    Task.Run(() => ResumeBackup(state));
+                    // Devam et (UI thread üzerinde, async)
+                    _ = ResumeBackup(state);
                 }
                 else
                 {
@@ -183,7 +183,7 @@ namespace SOLDANO
                     Logger.WriteWarningLog($"{missedSchedules.Count} adet kaçırılmış planlı yedekleme tespit edildi.");
                     
                     // Sadece son 3 tanesi için bildirim gönder (çok fazla mail atmayı önlemek için)
-                    var schedulesToNotify = missedSchedules.TakeLast(3).ToList();
+                    var schedulesToNotify = missedSchedules.Skip(missedSchedules.Count - 3).ToList();
 
                     // Async olarak kaçırılan yedekleri bildirsin
                     Task.Run(async () =>
@@ -205,10 +205,9 @@ namespace SOLDANO
 
         private async Task ResumeBackup(BackupState state)
         {
-            // This method runs on a thread pool task, so UI state is changed through Invoke.
+            // Runs on the UI thread; RunBackupProcess sets isBackupRunning itself.
             this.Invoke(new Action(() =>
             {
-                isBackupRunning = true;
                 btnBackup.Enabled = false;
                 Cursor.Current = Cursors.WaitCursor;
             }));
@@ -294,7 +293,7 @@ namespace SOLDANO
 
         private void UpdateDiskUsage()
         {
-            var drive = new DriveInfo("C");
+            var drive = new DriveInfo(Environment.GetEnvironmentVariable("SystemDrive") ?? "/");
             if (drive.IsReady)
             {
                 long totalSize = drive.TotalSize;
@@ -307,7 +306,7 @@ namespace SOLDANO
                 progressBarDisk.Value = Math.Min(usedPercentage, 100);
                 // GB values use integer division and are rounded down; 1,073,741,823 bytes of free
                 // space shows as 0 GB.
-                labelDiskInfo.Text = $"C:\\ Boş Alan:({totalFreeSpace / (1024 * 1024 * 1024)} GB (Boş)/ {totalSize / (1024 * 1024 * 1024)} GB(Toplam)";
+                labelDiskInfo.Text = $"{drive.Name} Boş Alan:({totalFreeSpace / (1024 * 1024 * 1024)} GB (Boş)/ {totalSize / (1024 * 1024 * 1024)} GB(Toplam)";
             }
             else
             {
@@ -499,7 +498,7 @@ namespace SOLDANO
                 }
             }
 
-            if (string.IsNullOrEmpty(SOLDANO.Properties.Settings.Default.SqlInstance))
+            if (existingState == null && string.IsNullOrEmpty(SOLDANO.Properties.Settings.Default.SqlInstance))
             {
                 MessageBox.Show("Sunucu seçmediniz.", "Uyarı", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
@@ -528,7 +527,10 @@ namespace SOLDANO
 
             try
             {
-                SaveUserSettings(); // UI → Settings kaydet
+                // A resumed job starts before Form1_Load has filled the controls, so only a new
+                // job saves them.
+                if (existingState == null)
+                    SaveUserSettings(); // UI → Settings kaydet
 
                 // Engine'i çağır — tüm iş mantığı orada
                 var result = await BackupEngine.RunBackupAsync(ConfigManager.Load(), existingState);
@@ -708,7 +710,7 @@ namespace SOLDANO
         }
 
         // --- EK KLASÖR KAYDETME ---
-        private readonly string extraFolderFile = @"C:\ZIRVEYEDEK\extra_folders.json";
+        private readonly string extraFolderFile = ConfigManager.ExtraFoldersFilePath;
         private List<string> extraFolders = new List<string>();
         private void SaveExtraFolders()
         {
@@ -851,16 +853,13 @@ namespace SOLDANO
                 }
             }
 
-            // Seçilen veritabanlarını checkbox üzerinden çek
+            // Seçilen veritabanlarını kayıtlı ayarlardan al
             selectedDatabases.Clear();
-             // This reads whatever the database list holds at this moment, before the delayed
-             // reload above has run.
-             foreach (var item in checkedListBoxDatabases.Items.Cast<object>().ToArray())
+             // The list box is still empty here (the delayed reload above fills it later), so the
+             // saved selection is taken.
+             foreach (var item in SOLDANO.Properties.Settings.Default.SelectedDatabases.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                if (checkedListBoxDatabases.GetItemChecked(checkedListBoxDatabases.Items.IndexOf(item)))
-                {
-                    selectedDatabases.Add(item.ToString());
-                }
+                selectedDatabases.Add(item.Trim());
             }
 
             // Kayıtlı gün ve veritabanı varsa timer'ı başlat
@@ -1302,8 +1301,8 @@ namespace SOLDANO
                 {
                     // A copy is kept, so later changes inside Form5 do not change this list.
                     extraFolders = addFolderForm.SelectedFolders.ToList();
-                    SaveUserSettings();
                     SaveExtraFolders();
+                    SaveUserSettings();
                 }
             }
         }
