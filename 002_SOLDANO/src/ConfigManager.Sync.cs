@@ -44,7 +44,10 @@ namespace SOLDANO
             Save(config);
         }
 
-        private static List<string> SplitList(string value)
+        /// <summary>
+        /// The names of a comma-separated Settings list (days, databases), trimmed, empties dropped.
+        /// </summary>
+        internal static List<string> SplitList(string value)
         {
             return (value ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()).Where(s => s.Length > 0).ToList();
         }

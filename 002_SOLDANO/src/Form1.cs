@@ -854,13 +854,9 @@ namespace SOLDANO
             }
 
             // Seçilen veritabanlarını kayıtlı ayarlardan al
-            selectedDatabases.Clear();
-             // The list box is still empty here (the delayed reload above fills it later), so the
-             // saved selection is taken.
-             foreach (var item in SOLDANO.Properties.Settings.Default.SelectedDatabases.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                selectedDatabases.Add(item.Trim());
-            }
+            // The list box is still empty here (the delayed reload above fills it later), so the
+            // saved selection is taken.
+            selectedDatabases = ConfigManager.SplitList(SOLDANO.Properties.Settings.Default.SelectedDatabases);
 
             // Kayıtlı gün ve veritabanı varsa timer'ı başlat
             if (selectedDays.Count > 0 && selectedDatabases.Count > 0)

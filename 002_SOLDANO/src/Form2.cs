@@ -38,8 +38,7 @@ public class Form2 : Form
         InitializeComponent();
 
         listBoxArchives.Items.AddRange(FindBackupArchives(Settings.Default.BackupDirectory).Cast<object>().ToArray());
-        comboBoxTarget.Items.AddRange((Settings.Default.SavedDatabaseList ?? "")
-            .Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Cast<object>().ToArray());
+        comboBoxTarget.Items.AddRange(ConfigManager.SplitList(Settings.Default.SavedDatabaseList).Cast<object>().ToArray());
         if (listBoxArchives.Items.Count > 0) listBoxArchives.SelectedIndex = 0;
     }
 
