@@ -315,6 +315,7 @@ WITH NAME = N'{escapedDbNameStr} Backup',
                         bool added = false;
                         using (ZipFile extraZip = new ZipFile())
                         {
+                            extraZip.UseZip64WhenSaving = Zip64Option.AsNecessary;
                             if (!string.IsNullOrEmpty(config.Storage.ZipPassword))
                             {
                                 extraZip.Password = config.Storage.ZipPassword;
@@ -546,6 +547,7 @@ WITH NAME = N'{escapedDbNameStr} Backup',
                 bool exists = File.Exists(zipPath);
                 using (ZipFile zip = exists ? ZipFile.Read(zipPath) : new ZipFile())
                 {
+                    zip.UseZip64WhenSaving = Zip64Option.AsNecessary;
                     if (!string.IsNullOrEmpty(password))
                     {
                         zip.Password = password;

@@ -622,6 +622,8 @@ namespace SOLDANO
             msgForm.FormClosed += (s, e) => { timer.Stop(); };
 
             msgForm.ShowDialog(this);
+            timer.Dispose();
+            msgForm.Dispose();
         }
 
         private void backupTimer_Tick(object sender, EventArgs e)
@@ -988,10 +990,13 @@ namespace SOLDANO
             if (string.IsNullOrEmpty(input))
                 return;
 
-            // 3) Ayarlardaki şifre veya fallback "12345"
-            string correctPassword = !string.IsNullOrEmpty(SOLDANO.Properties.Settings.Default.Password)
-                ? SOLDANO.Properties.Settings.Default.Password
-                : "12345";
+            // 3) Ayarlardaki şifre; tanımlı değilse geri yükleme ekranı açılmaz
+            string correctPassword = SOLDANO.Properties.Settings.Default.Password;
+            if (string.IsNullOrEmpty(correctPassword))
+            {
+                MessageBox.Show("Geri yükleme için önce Ayarlar'dan bir şifre tanımlayın.", "Hata", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
 
             // 4) Kontrol
             if (input == correctPassword)

@@ -1,5 +1,7 @@
 using System;
 using System.Drawing;
+using System.Security.Cryptography;
+using System.Text;
 using System.Windows.Forms;
 using SOLDANO.Properties;
 
@@ -21,10 +23,11 @@ namespace SOLDANO;public class NetworkCredentialsForm : Form
     {
         InitializeComponent();
 
-        // Verileri Settings üzerinden bağlayalım
-        txtNetworkUsername.DataBindings.Add("Text", Settings.Default, "NetworkUsername", false, DataSourceUpdateMode.OnPropertyChanged);
-        txtNetworkPassword.DataBindings.Add("Text", Settings.Default, "NetworkPassword", false, DataSourceUpdateMode.OnPropertyChanged);
-        txtNetworkPath.DataBindings.Add("Text", Settings.Default, "NetworkPath", false, DataSourceUpdateMode.OnPropertyChanged);
+        // Verileri Settings üzerinden bağlayalım; değerler yalnızca Kaydet ile yazılır
+        txtNetworkUsername.DataBindings.Add("Text", Settings.Default, "NetworkUsername", false, DataSourceUpdateMode.Never);
+        // Şifre ayarlarda DPAPI ile korunarak saklanır
+        txtNetworkPassword.Text = UnprotectPassword(Settings.Default.NetworkPassword);
+        txtNetworkPath.DataBindings.Add("Text", Settings.Default, "NetworkPath", false, DataSourceUpdateMode.Never);
 
         // Kaydetme butonunu varsayılan tetikleyici yapıyoruz
         this.AcceptButton = btnSave;
@@ -37,6 +40,9 @@ namespace SOLDANO;public class NetworkCredentialsForm : Form
     {
         try
         {
+            txtNetworkUsername.DataBindings["Text"].WriteValue();
+            txtNetworkPath.DataBindings["Text"].WriteValue();
+            Settings.Default.NetworkPassword = ProtectPassword(txtNetworkPassword.Text);
             Settings.Default.Save(); // Ayarları diske kaydet
             this.DialogResult = DialogResult.OK;
             this.Close();
@@ -44,6 +50,27 @@ namespace SOLDANO;public class NetworkCredentialsForm : Form
         catch (Exception ex)
         {
             MessageBox.Show("Kaydetme hatası: " + ex.Message, "Hata", MessageBoxButtons.OK, MessageBoxIcon.Error);
+        }
+    }
+
+    private static string ProtectPassword(string password)
+    {
+        if (string.IsNullOrEmpty(password)) return "";
+        byte[] data = ProtectedData.Protect(Encoding.UTF8.GetBytes(password), null, DataProtectionScope.CurrentUser);
+        return Convert.ToBase64String(data);
+    }
+
+    private static string UnprotectPassword(string stored)
+    {
+        if (string.IsNullOrEmpty(stored)) return "";
+        try
+        {
+            byte[] data = ProtectedData.Unprotect(Convert.FromBase64String(stored), null, DataProtectionScope.CurrentUser);
+            return Encoding.UTF8.GetString(data);
+        }
+        catch (Exception)
+        {
+            return stored; // Önceki sürümler şifreyi düz metin olarak saklıyordu
         }
     }
 

@@ -133,5 +133,20 @@ namespace SOLDANO.Tests
             Assert.Equal("Boyut bilinmiyor", EmailService.GetFriendlyFileSize(Path.Combine(dir, "yok.zip")));
             Directory.Delete(dir, true);
         }
+
+        [Fact]
+        public void BackupArchive_TakesBackupFileOver4GB()
+        {
+            string dir = NewTempFolder();
+            string uck = Path.Combine(dir, "Buyuk.uck");
+            using (var fs = new FileStream(uck, FileMode.Create)) fs.SetLength(4300000000L);
+            string zip = Path.Combine(dir, "acme_Buyuk_20240301_14_05.zip");
+
+            BackupEngine.AddFileToZipSafe(zip, uck, "Genel/Buyuk.uck", null);
+
+            using (var archive = Ionic.Zip.ZipFile.Read(zip))
+                Assert.Equal(4300000000L, archive["Genel/Buyuk.uck"].UncompressedSize);
+            Directory.Delete(dir, true);
+        }
     }
 }

@@ -44,6 +44,35 @@ namespace SOLDANO.Tests
         }
 
         [Fact]
+        public void NetworkCredentials_SaveKeepsPasswordProtected_CancelChangesNothing()
+        {
+            Ui.Run(() =>
+            {
+                using (var form = new NetworkCredentialsForm())
+                {
+                    form.Show();
+                    form.Controls["txtNetworkUsername"].Text = "yedek";
+                    form.Controls["txtNetworkPassword"].Text = "AgSifresi1";
+                    form.Controls["txtNetworkPath"].Text = @"\\nas\yedek";
+                    ((Button)form.Controls["btnSave"]).PerformClick();
+                }
+                Assert.Equal("yedek", Properties.Settings.Default.NetworkUsername);
+                Assert.NotEqual("AgSifresi1", Properties.Settings.Default.NetworkPassword);
+
+                using (var form = new NetworkCredentialsForm())
+                {
+                    form.Show();
+                    Assert.Equal("AgSifresi1", form.Controls["txtNetworkPassword"].Text);
+                    form.Controls["txtNetworkUsername"].Text = "baska";
+                    form.Controls["txtNetworkPath"].Text = @"\\other";
+                    ((Button)form.Controls["btnCancel"]).PerformClick();
+                }
+                Assert.Equal("yedek", Properties.Settings.Default.NetworkUsername);
+                Assert.Equal(@"\\nas\yedek", Properties.Settings.Default.NetworkPath);
+            });
+        }
+
+        [Fact]
         public void ExtraFolders_FromForm5_ReachConfigJson_AndSurviveRestart()
         {
             Ui.Run(() =>
@@ -139,6 +168,36 @@ namespace SOLDANO.Tests
                 }
             });
             Directory.Delete(backupDir, true);
+        }
+
+        [Fact]
+        public void RestoreScreen_OpensOnlyWithConfiguredPassword()
+        {
+            bool restoreOpened = false;
+            List<string> messages = null;
+            Func<Form, string, DialogResult?> answer = (form, text) =>
+            {
+                if (form is Form2) { restoreOpened = true; return DialogResult.Cancel; }
+                TextBox input = form.Controls.OfType<TextBox>().FirstOrDefault();
+                if (text != null || input == null) return null;
+                input.Text = "12345";
+                return DialogResult.OK;
+            };
+            Ui.Run(() => WithForm1(form1 =>
+            {
+                using (var answerer = new Ui.DialogAnswerer(answer))
+                {
+                    messages = answerer.Messages;
+                    Properties.Settings.Default.Password = "";
+                    Call(form1, "button1_Click", null, EventArgs.Empty);
+                    Assert.False(restoreOpened);
+
+                    Properties.Settings.Default.Password = "12345";
+                    Call(form1, "button1_Click", null, EventArgs.Empty);
+                    Assert.True(restoreOpened);
+                }
+            }));
+            Assert.Contains("Geri yükleme için önce Ayarlar'dan bir şifre tanımlayın.", messages);
         }
 
         [Fact]
