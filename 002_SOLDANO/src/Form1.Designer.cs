@@ -22,20 +22,20 @@ namespace SOLDANO
             this.label2 = new System.Windows.Forms.Label();
             this.label3 = new System.Windows.Forms.Label();
             this.label5 = new System.Windows.Forms.Label();
-            this.btnSelectAllDatabases_Click = new System.Windows.Forms.Button();
-            this.btnDeselectAllDatabases_Click = new System.Windows.Forms.Button();
-            this.btnToggleSelection_Click = new System.Windows.Forms.Button();
-            this.buttonform2 = new System.Windows.Forms.Button();
-            this.button1 = new System.Windows.Forms.Button();
+            this.btnSelectAllDatabases = new System.Windows.Forms.Button();
+            this.btnDeselectAllDatabases = new System.Windows.Forms.Button();
+            this.btnToggleSelection = new System.Windows.Forms.Button();
+            this.btnRestoreScreen = new System.Windows.Forms.Button();
+            this.btnSelectBackupFolder = new System.Windows.Forms.Button();
             this.txtBackupFolder = new System.Windows.Forms.TextBox();
             this.label7 = new System.Windows.Forms.Label();
             this.btnGroupSelect = new System.Windows.Forms.Button();
-            this.button2 = new System.Windows.Forms.Button();
-            this.button3 = new System.Windows.Forms.Button();
-            this.btnAddFolder_Click = new System.Windows.Forms.Button();
+            this.btnLicenseInfo = new System.Windows.Forms.Button();
+            this.btnNetworkSettings = new System.Windows.Forms.Button();
+            this.btnAddFolder = new System.Windows.Forms.Button();
             this.progressBarUpload = new System.Windows.Forms.ProgressBar();
             this.lblProgress = new System.Windows.Forms.Label();
-            this.button4 = new System.Windows.Forms.Button();
+            this.btnSettings = new System.Windows.Forms.Button();
             ((System.ComponentModel.ISupportInitialize)(this.numericUpDownHour)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.numericUpDownMinute)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
@@ -211,70 +211,70 @@ namespace SOLDANO
             this.label5.TabIndex = 20;
             this.label5.Text = "Boş Alan Durumu";
             // 
-            // btnSelectAllDatabases_Click
+            // btnSelectAllDatabases
             // 
-            this.btnSelectAllDatabases_Click.BackColor = System.Drawing.Color.SteelBlue;
-            this.btnSelectAllDatabases_Click.Font = new System.Drawing.Font("Verdana", 7.8F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(162)));
-            this.btnSelectAllDatabases_Click.ForeColor = System.Drawing.Color.White;
-            this.btnSelectAllDatabases_Click.Location = new System.Drawing.Point(12, 130);
-            this.btnSelectAllDatabases_Click.Name = "btnSelectAllDatabases_Click";
-            this.btnSelectAllDatabases_Click.Size = new System.Drawing.Size(156, 28);
-            this.btnSelectAllDatabases_Click.TabIndex = 21;
-            this.btnSelectAllDatabases_Click.Text = "Tümünü Seç";
-            this.btnSelectAllDatabases_Click.UseVisualStyleBackColor = false;
-            this.btnSelectAllDatabases_Click.Click += new System.EventHandler(this.btnSelectAllDatabases_Click_Click);
+            this.btnSelectAllDatabases.BackColor = System.Drawing.Color.SteelBlue;
+            this.btnSelectAllDatabases.Font = new System.Drawing.Font("Verdana", 7.8F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(162)));
+            this.btnSelectAllDatabases.ForeColor = System.Drawing.Color.White;
+            this.btnSelectAllDatabases.Location = new System.Drawing.Point(12, 130);
+            this.btnSelectAllDatabases.Name = "btnSelectAllDatabases";
+            this.btnSelectAllDatabases.Size = new System.Drawing.Size(156, 28);
+            this.btnSelectAllDatabases.TabIndex = 21;
+            this.btnSelectAllDatabases.Text = "Tümünü Seç";
+            this.btnSelectAllDatabases.UseVisualStyleBackColor = false;
+            this.btnSelectAllDatabases.Click += new System.EventHandler(this.btnSelectAllDatabases_Click);
             // 
-            // btnDeselectAllDatabases_Click
+            // btnDeselectAllDatabases
             // 
-            this.btnDeselectAllDatabases_Click.BackColor = System.Drawing.Color.SteelBlue;
-            this.btnDeselectAllDatabases_Click.Font = new System.Drawing.Font("Verdana", 7.8F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(162)));
-            this.btnDeselectAllDatabases_Click.ForeColor = System.Drawing.Color.White;
-            this.btnDeselectAllDatabases_Click.Location = new System.Drawing.Point(174, 130);
-            this.btnDeselectAllDatabases_Click.Name = "btnDeselectAllDatabases_Click";
-            this.btnDeselectAllDatabases_Click.Size = new System.Drawing.Size(163, 28);
-            this.btnDeselectAllDatabases_Click.TabIndex = 22;
-            this.btnDeselectAllDatabases_Click.Text = "Tümünü Kaldır";
-            this.btnDeselectAllDatabases_Click.UseVisualStyleBackColor = false;
-            this.btnDeselectAllDatabases_Click.Click += new System.EventHandler(this.btnDeselectAllDatabases_Click_Click);
+            this.btnDeselectAllDatabases.BackColor = System.Drawing.Color.SteelBlue;
+            this.btnDeselectAllDatabases.Font = new System.Drawing.Font("Verdana", 7.8F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(162)));
+            this.btnDeselectAllDatabases.ForeColor = System.Drawing.Color.White;
+            this.btnDeselectAllDatabases.Location = new System.Drawing.Point(174, 130);
+            this.btnDeselectAllDatabases.Name = "btnDeselectAllDatabases";
+            this.btnDeselectAllDatabases.Size = new System.Drawing.Size(163, 28);
+            this.btnDeselectAllDatabases.TabIndex = 22;
+            this.btnDeselectAllDatabases.Text = "Tümünü Kaldır";
+            this.btnDeselectAllDatabases.UseVisualStyleBackColor = false;
+            this.btnDeselectAllDatabases.Click += new System.EventHandler(this.btnDeselectAllDatabases_Click);
             // 
-            // btnToggleSelection_Click
+            // btnToggleSelection
             // 
-            this.btnToggleSelection_Click.BackColor = System.Drawing.Color.SteelBlue;
-            this.btnToggleSelection_Click.Font = new System.Drawing.Font("Verdana", 7.8F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(162)));
-            this.btnToggleSelection_Click.ForeColor = System.Drawing.Color.White;
-            this.btnToggleSelection_Click.Location = new System.Drawing.Point(343, 130);
-            this.btnToggleSelection_Click.Name = "btnToggleSelection_Click";
-            this.btnToggleSelection_Click.Size = new System.Drawing.Size(163, 28);
-            this.btnToggleSelection_Click.TabIndex = 23;
-            this.btnToggleSelection_Click.Text = "Tersini Seç";
-            this.btnToggleSelection_Click.UseVisualStyleBackColor = false;
-            this.btnToggleSelection_Click.Click += new System.EventHandler(this.btnToggleSelection_Click_Click);
+            this.btnToggleSelection.BackColor = System.Drawing.Color.SteelBlue;
+            this.btnToggleSelection.Font = new System.Drawing.Font("Verdana", 7.8F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(162)));
+            this.btnToggleSelection.ForeColor = System.Drawing.Color.White;
+            this.btnToggleSelection.Location = new System.Drawing.Point(343, 130);
+            this.btnToggleSelection.Name = "btnToggleSelection";
+            this.btnToggleSelection.Size = new System.Drawing.Size(163, 28);
+            this.btnToggleSelection.TabIndex = 23;
+            this.btnToggleSelection.Text = "Tersini Seç";
+            this.btnToggleSelection.UseVisualStyleBackColor = false;
+            this.btnToggleSelection.Click += new System.EventHandler(this.btnToggleSelection_Click);
             // 
-            // buttonform2
+            // btnRestoreScreen
             // 
-            this.buttonform2.BackColor = System.Drawing.Color.SteelBlue;
-            this.buttonform2.Font = new System.Drawing.Font("Verdana", 7.8F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(162)));
-            this.buttonform2.ForeColor = System.Drawing.Color.White;
-            this.buttonform2.Location = new System.Drawing.Point(567, 511);
-            this.buttonform2.Name = "buttonform2";
-            this.buttonform2.Size = new System.Drawing.Size(248, 31);
-            this.buttonform2.TabIndex = 24;
-            this.buttonform2.Text = "Yedekten Geri Dönme Ekranına Geç";
-            this.buttonform2.UseVisualStyleBackColor = false;
-            this.buttonform2.Click += new System.EventHandler(this.button1_Click);
+            this.btnRestoreScreen.BackColor = System.Drawing.Color.SteelBlue;
+            this.btnRestoreScreen.Font = new System.Drawing.Font("Verdana", 7.8F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(162)));
+            this.btnRestoreScreen.ForeColor = System.Drawing.Color.White;
+            this.btnRestoreScreen.Location = new System.Drawing.Point(567, 511);
+            this.btnRestoreScreen.Name = "btnRestoreScreen";
+            this.btnRestoreScreen.Size = new System.Drawing.Size(248, 31);
+            this.btnRestoreScreen.TabIndex = 24;
+            this.btnRestoreScreen.Text = "Yedekten Geri Dönme Ekranına Geç";
+            this.btnRestoreScreen.UseVisualStyleBackColor = false;
+            this.btnRestoreScreen.Click += new System.EventHandler(this.btnRestoreScreen_Click);
             // 
-            // button1
+            // btnSelectBackupFolder
             // 
-            this.button1.BackColor = System.Drawing.Color.SteelBlue;
-            this.button1.Font = new System.Drawing.Font("Verdana", 7.8F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(162)));
-            this.button1.ForeColor = System.Drawing.Color.White;
-            this.button1.Location = new System.Drawing.Point(567, 192);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(244, 30);
-            this.button1.TabIndex = 25;
-            this.button1.Text = "Yedek Klasörü Belirle";
-            this.button1.UseVisualStyleBackColor = false;
-            this.button1.Click += new System.EventHandler(this.button1_Click_1);
+            this.btnSelectBackupFolder.BackColor = System.Drawing.Color.SteelBlue;
+            this.btnSelectBackupFolder.Font = new System.Drawing.Font("Verdana", 7.8F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(162)));
+            this.btnSelectBackupFolder.ForeColor = System.Drawing.Color.White;
+            this.btnSelectBackupFolder.Location = new System.Drawing.Point(567, 192);
+            this.btnSelectBackupFolder.Name = "btnSelectBackupFolder";
+            this.btnSelectBackupFolder.Size = new System.Drawing.Size(244, 30);
+            this.btnSelectBackupFolder.TabIndex = 25;
+            this.btnSelectBackupFolder.Text = "Yedek Klasörü Belirle";
+            this.btnSelectBackupFolder.UseVisualStyleBackColor = false;
+            this.btnSelectBackupFolder.Click += new System.EventHandler(this.btnSelectBackupFolder_Click);
             // 
             // txtBackupFolder
             // 
@@ -306,44 +306,44 @@ namespace SOLDANO
             this.btnGroupSelect.UseVisualStyleBackColor = false;
             this.btnGroupSelect.Click += new System.EventHandler(this.btnGroupSelect_Click);
             // 
-            // button2
+            // btnLicenseInfo
             // 
-            this.button2.BackColor = System.Drawing.Color.SteelBlue;
-            this.button2.Font = new System.Drawing.Font("Verdana", 7.8F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(162)));
-            this.button2.ForeColor = System.Drawing.Color.White;
-            this.button2.Location = new System.Drawing.Point(567, 337);
-            this.button2.Name = "button2";
-            this.button2.Size = new System.Drawing.Size(244, 30);
-            this.button2.TabIndex = 34;
-            this.button2.Text = "Lisans Bilgilerim";
-            this.button2.UseVisualStyleBackColor = false;
-            this.button2.Click += new System.EventHandler(this.button2_Click_1);
+            this.btnLicenseInfo.BackColor = System.Drawing.Color.SteelBlue;
+            this.btnLicenseInfo.Font = new System.Drawing.Font("Verdana", 7.8F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(162)));
+            this.btnLicenseInfo.ForeColor = System.Drawing.Color.White;
+            this.btnLicenseInfo.Location = new System.Drawing.Point(567, 337);
+            this.btnLicenseInfo.Name = "btnLicenseInfo";
+            this.btnLicenseInfo.Size = new System.Drawing.Size(244, 30);
+            this.btnLicenseInfo.TabIndex = 34;
+            this.btnLicenseInfo.Text = "Lisans Bilgilerim";
+            this.btnLicenseInfo.UseVisualStyleBackColor = false;
+            this.btnLicenseInfo.Click += new System.EventHandler(this.btnLicenseInfo_Click);
             // 
-            // button3
+            // btnNetworkSettings
             // 
-            this.button3.BackColor = System.Drawing.Color.SteelBlue;
-            this.button3.Font = new System.Drawing.Font("Verdana", 7.8F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(162)));
-            this.button3.ForeColor = System.Drawing.Color.White;
-            this.button3.Location = new System.Drawing.Point(14, 60);
-            this.button3.Name = "button3";
-            this.button3.Size = new System.Drawing.Size(163, 24);
-            this.button3.TabIndex = 35;
-            this.button3.Text = "Ağ ayarları";
-            this.button3.UseVisualStyleBackColor = false;
-            this.button3.Click += new System.EventHandler(this.button3_Click);
+            this.btnNetworkSettings.BackColor = System.Drawing.Color.SteelBlue;
+            this.btnNetworkSettings.Font = new System.Drawing.Font("Verdana", 7.8F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(162)));
+            this.btnNetworkSettings.ForeColor = System.Drawing.Color.White;
+            this.btnNetworkSettings.Location = new System.Drawing.Point(14, 60);
+            this.btnNetworkSettings.Name = "btnNetworkSettings";
+            this.btnNetworkSettings.Size = new System.Drawing.Size(163, 24);
+            this.btnNetworkSettings.TabIndex = 35;
+            this.btnNetworkSettings.Text = "Ağ ayarları";
+            this.btnNetworkSettings.UseVisualStyleBackColor = false;
+            this.btnNetworkSettings.Click += new System.EventHandler(this.btnNetworkSettings_Click);
             // 
-            // btnAddFolder_Click
+            // btnAddFolder
             // 
-            this.btnAddFolder_Click.BackColor = System.Drawing.Color.SteelBlue;
-            this.btnAddFolder_Click.Font = new System.Drawing.Font("Verdana", 7.8F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(162)));
-            this.btnAddFolder_Click.ForeColor = System.Drawing.Color.White;
-            this.btnAddFolder_Click.Location = new System.Drawing.Point(504, 100);
-            this.btnAddFolder_Click.Name = "btnAddFolder_Click";
-            this.btnAddFolder_Click.Size = new System.Drawing.Size(163, 58);
-            this.btnAddFolder_Click.TabIndex = 36;
-            this.btnAddFolder_Click.Text = "Yedeklenecek ek klasörleri seç";
-            this.btnAddFolder_Click.UseVisualStyleBackColor = false;
-            this.btnAddFolder_Click.Click += new System.EventHandler(this.button4_Click);
+            this.btnAddFolder.BackColor = System.Drawing.Color.SteelBlue;
+            this.btnAddFolder.Font = new System.Drawing.Font("Verdana", 7.8F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(162)));
+            this.btnAddFolder.ForeColor = System.Drawing.Color.White;
+            this.btnAddFolder.Location = new System.Drawing.Point(504, 100);
+            this.btnAddFolder.Name = "btnAddFolder";
+            this.btnAddFolder.Size = new System.Drawing.Size(163, 58);
+            this.btnAddFolder.TabIndex = 36;
+            this.btnAddFolder.Text = "Yedeklenecek ek klasörleri seç";
+            this.btnAddFolder.UseVisualStyleBackColor = false;
+            this.btnAddFolder.Click += new System.EventHandler(this.btnAddFolder_Click);
             // 
             // progressBarUpload
             // 
@@ -362,36 +362,36 @@ namespace SOLDANO
             this.lblProgress.TabIndex = 38;
             this.lblProgress.Text = "Buluta Yükleme Yüzdesi";
             // 
-            // button4
+            // btnSettings
             // 
-            this.button4.BackColor = System.Drawing.Color.SteelBlue;
-            this.button4.Font = new System.Drawing.Font("Verdana", 7.8F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(162)));
-            this.button4.ForeColor = System.Drawing.Color.White;
-            this.button4.Location = new System.Drawing.Point(14, 10);
-            this.button4.Name = "button4";
-            this.button4.Size = new System.Drawing.Size(163, 24);
-            this.button4.TabIndex = 40;
-            this.button4.Text = "Ayarlar";
-            this.button4.UseVisualStyleBackColor = false;
-            this.button4.Click += new System.EventHandler(this.button4_Click_1);
+            this.btnSettings.BackColor = System.Drawing.Color.SteelBlue;
+            this.btnSettings.Font = new System.Drawing.Font("Verdana", 7.8F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(162)));
+            this.btnSettings.ForeColor = System.Drawing.Color.White;
+            this.btnSettings.Location = new System.Drawing.Point(14, 10);
+            this.btnSettings.Name = "btnSettings";
+            this.btnSettings.Size = new System.Drawing.Size(163, 24);
+            this.btnSettings.TabIndex = 40;
+            this.btnSettings.Text = "Ayarlar";
+            this.btnSettings.UseVisualStyleBackColor = false;
+            this.btnSettings.Click += new System.EventHandler(this.btnSettings_Click);
             // 
             // Form1
             // 
             this.ClientSize = new System.Drawing.Size(823, 602);
-            this.Controls.Add(this.button4);
+            this.Controls.Add(this.btnSettings);
             this.Controls.Add(this.lblProgress);
             this.Controls.Add(this.progressBarUpload);
-            this.Controls.Add(this.btnAddFolder_Click);
-            this.Controls.Add(this.button3);
-            this.Controls.Add(this.button2);
+            this.Controls.Add(this.btnAddFolder);
+            this.Controls.Add(this.btnNetworkSettings);
+            this.Controls.Add(this.btnLicenseInfo);
             this.Controls.Add(this.btnGroupSelect);
             this.Controls.Add(this.label7);
             this.Controls.Add(this.txtBackupFolder);
-            this.Controls.Add(this.button1);
-            this.Controls.Add(this.buttonform2);
-            this.Controls.Add(this.btnToggleSelection_Click);
-            this.Controls.Add(this.btnDeselectAllDatabases_Click);
-            this.Controls.Add(this.btnSelectAllDatabases_Click);
+            this.Controls.Add(this.btnSelectBackupFolder);
+            this.Controls.Add(this.btnRestoreScreen);
+            this.Controls.Add(this.btnToggleSelection);
+            this.Controls.Add(this.btnDeselectAllDatabases);
+            this.Controls.Add(this.btnSelectAllDatabases);
             this.Controls.Add(this.label5);
             this.Controls.Add(this.label3);
             this.Controls.Add(this.label2);
@@ -435,19 +435,19 @@ namespace SOLDANO
         private System.Windows.Forms.Label label2;
         private System.Windows.Forms.Label label3;
         private System.Windows.Forms.Label label5;
-        private System.Windows.Forms.Button btnSelectAllDatabases_Click;
-        private System.Windows.Forms.Button btnDeselectAllDatabases_Click;
-        private System.Windows.Forms.Button btnToggleSelection_Click;
-        private System.Windows.Forms.Button buttonform2;
-        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Button btnSelectAllDatabases;
+        private System.Windows.Forms.Button btnDeselectAllDatabases;
+        private System.Windows.Forms.Button btnToggleSelection;
+        private System.Windows.Forms.Button btnRestoreScreen;
+        private System.Windows.Forms.Button btnSelectBackupFolder;
         private System.Windows.Forms.TextBox txtBackupFolder;
         private System.Windows.Forms.Label label7;
         private System.Windows.Forms.Button btnGroupSelect;
-        private System.Windows.Forms.Button button2;
-        private System.Windows.Forms.Button button3;
-        private System.Windows.Forms.Button btnAddFolder_Click;
+        private System.Windows.Forms.Button btnLicenseInfo;
+        private System.Windows.Forms.Button btnNetworkSettings;
+        private System.Windows.Forms.Button btnAddFolder;
         private System.Windows.Forms.ProgressBar progressBarUpload;
         private System.Windows.Forms.Label lblProgress;
-        private System.Windows.Forms.Button button4;
+        private System.Windows.Forms.Button btnSettings;
     }
 }

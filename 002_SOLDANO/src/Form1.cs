@@ -752,7 +752,7 @@ namespace SOLDANO
                 {
                     // The licence info button stays usable even when the licence fails. Only
                     // direct children of the form are changed here.
-                    if (c.Name != "button2") // Lisans Bilgilerim
+                    if (c.Name != "btnLicenseInfo") // Lisans Bilgilerim
                         c.Enabled = status;
                 }
             }
@@ -951,7 +951,7 @@ namespace SOLDANO
 
         }
 
-        private void btnSelectAllDatabases_Click_Click(object sender, EventArgs e)
+        private void btnSelectAllDatabases_Click(object sender, EventArgs e)
         {
                 for (int i = 0; i < checkedListBoxDatabases.Items.Count; i++)
                 {
@@ -959,7 +959,7 @@ namespace SOLDANO
                 }
         }
 
-        private void btnDeselectAllDatabases_Click_Click(object sender, EventArgs e)
+        private void btnDeselectAllDatabases_Click(object sender, EventArgs e)
         {
                 for (int i = 0; i < checkedListBoxDatabases.Items.Count; i++)
                 {
@@ -967,7 +967,7 @@ namespace SOLDANO
                 }
         }
 
-        private void btnToggleSelection_Click_Click(object sender, EventArgs e)
+        private void btnToggleSelection_Click(object sender, EventArgs e)
         {
                 for (int i = 0; i < checkedListBoxDatabases.Items.Count; i++)
                 {
@@ -981,7 +981,7 @@ namespace SOLDANO
            
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void btnRestoreScreen_Click(object sender, EventArgs e)
         {
             // 1) Şifre sor
             string input = ShowMaskedInputDialog("Lütfen yetki şifrenizi girin:", "Geri Yükleme Şifre Doğrulama");
@@ -1063,7 +1063,7 @@ namespace SOLDANO
             }
         }
 
-        private void button1_Click_1(object sender, EventArgs e)
+        private void btnSelectBackupFolder_Click(object sender, EventArgs e)
         {
             var dialog = new VistaFolderBrowserDialog();
             dialog.Description = "Yedekleme klasörünü seçin";
@@ -1092,11 +1092,6 @@ namespace SOLDANO
                 }
                 catch { }
             }
-        }
-
-        private void button2_Click(object sender, EventArgs e)
-        {
-
         }
 
         /// <summary>
@@ -1145,11 +1140,6 @@ namespace SOLDANO
                 SOLDANO.Properties.Settings.Default.BackupDirectory = val;
                 SOLDANO.Properties.Settings.Default.Save();
             }
-        }
-
-        private void txtnetworkbackup_TextChanged(object sender, EventArgs e)
-        {
-
         }
 
         private string BucketName
@@ -1281,20 +1271,20 @@ namespace SOLDANO
             }
         }
 
-        private void button2_Click_1(object sender, EventArgs e)
+        private void btnLicenseInfo_Click(object sender, EventArgs e)
         {
             Form4 f = new Form4();
             f.Show();
         }
 
-        private void button3_Click(object sender, EventArgs e)
+        private void btnNetworkSettings_Click(object sender, EventArgs e)
         {
             using (NetworkCredentialsForm form = new NetworkCredentialsForm())
             {
                 form.ShowDialog();
             }
         }
-        private void button4_Click(object sender, EventArgs e)
+        private void btnAddFolder_Click(object sender, EventArgs e)
         {
             using (Form5 addFolderForm = new Form5(extraFolders))
             {
@@ -1308,7 +1298,7 @@ namespace SOLDANO
             }
         }
 
-        public void button4_Click_1(object sender, EventArgs e)
+        public void btnSettings_Click(object sender, EventArgs e)
         {
             using (FormSettings settingsForm = new FormSettings())
             {

@@ -89,7 +89,7 @@ namespace SOLDANO.Tests
                         return DialogResult.OK;
                     }))
                     {
-                        Call(form1, "button4_Click", null, EventArgs.Empty);
+                        Call(form1, "btnAddFolder_Click", null, EventArgs.Empty);
                     }
                 });
 
@@ -189,11 +189,11 @@ namespace SOLDANO.Tests
                 {
                     messages = answerer.Messages;
                     Properties.Settings.Default.Password = "";
-                    Call(form1, "button1_Click", null, EventArgs.Empty);
+                    Call(form1, "btnRestoreScreen_Click", null, EventArgs.Empty);
                     Assert.False(restoreOpened);
 
                     Properties.Settings.Default.Password = "12345";
-                    Call(form1, "button1_Click", null, EventArgs.Empty);
+                    Call(form1, "btnRestoreScreen_Click", null, EventArgs.Empty);
                     Assert.True(restoreOpened);
                 }
             }));
