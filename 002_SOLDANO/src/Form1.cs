@@ -339,7 +339,7 @@ namespace SOLDANO
             Application.Exit();
         }
 
-        // --- VERITABANI YÜKLE (DÜZELTİLMİŞ MANTIK) ---
+        // --- VERITABANI YÜKLE ---
         private void ReloadDatabases()
         {
             string server = SOLDANO.Properties.Settings.Default.SqlInstance;
@@ -355,7 +355,7 @@ namespace SOLDANO
                 try
                 {
                     conn.Open();
-                    // SQL DÜZELTME: Tüm kullanıcı veritabanlarını (sistem veritabanları hariç) getir.
+                    // Tüm kullanıcı veritabanlarını (sistem veritabanları hariç) getir.
                     using (var cmd = new Microsoft.Data.SqlClient.SqlCommand(@"
                         SELECT 
                             d.name, 
@@ -369,7 +369,7 @@ namespace SOLDANO
                     {
                         using (var reader = cmd.ExecuteReader())
                         {
-                            // ÖNEMLİ DÜZELTME: Önce mevcut SEÇİLİ olanları bir Hash'e al.
+                            // Önce mevcut SEÇİLİ olanları bir Hash'e al.
                             HashSet<string> currentSelection = new HashSet<string>();
                             
                             // Önce ekranda seçili olanlara bak
@@ -400,7 +400,7 @@ namespace SOLDANO
                             // above; clearing earlier would lose the user's selection.
                             checkedListBoxDatabases.Items.Clear();
                             
-                            // YENİ: Varolan veritabanlarını (zrv_tmp_db hariç) ayarlara kaydet
+                            // Varolan veritabanlarını (zrv_tmp_db hariç) ayarlara kaydet
                             List<string> currentAllDatabases = new List<string>();
 
                             while (reader.Read())
@@ -425,7 +425,7 @@ namespace SOLDANO
                                 }
                             }
 
-                            // YENİ: Gözat sekmesinde kullanmak üzere, tüm veritabanlarını canlı ayarlara kaydet
+                            // Gözat sekmesinde kullanmak üzere, tüm veritabanlarını canlı ayarlara kaydet
                             SOLDANO.Properties.Settings.Default.SavedDatabaseList = string.Join(",", currentAllDatabases);
                             SOLDANO.Properties.Settings.Default.Save();
 
