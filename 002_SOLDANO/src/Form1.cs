@@ -1247,10 +1247,10 @@ namespace SOLDANO
             try
             {
                 string pcID = HardwareInfo.GetHardDriveSerialNumber();
-                var config2 = ConfigManager.Load();
+                var config = ConfigManager.Load();
                 // Licence lookups use the bucket name as the client name, with a fixed name when
                 // the bucket name is empty.
-                string clientName = string.IsNullOrWhiteSpace(config2.Cloud.BucketName) ? "UCKAREYEDEK" : config2.Cloud.BucketName;
+                string clientName = string.IsNullOrWhiteSpace(config.Cloud.BucketName) ? "UCKAREYEDEK" : config.Cloud.BucketName;
 
                 var licenseDetails = await LicenseApiClient.GetLicenseDetailsAsync(clientName, pcID);
 
