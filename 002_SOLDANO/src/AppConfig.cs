@@ -1,10 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Net.Http;
-using System.Net.Http.Json;
-using System.Reflection;
-using System.Threading.Tasks;
 
 namespace SOLDANO
 {
