@@ -5,7 +5,9 @@ using System.Text;
 using System.Windows.Forms;
 using SOLDANO.Properties;
 
-namespace SOLDANO;public class NetworkCredentialsForm : Form
+namespace SOLDANO;
+
+public class NetworkCredentialsForm : Form
 {
     private System.ComponentModel.IContainer components;
     private Label lblUsername;
