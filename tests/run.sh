@@ -5,7 +5,7 @@ set -uo pipefail
 cd "$(dirname "$0")/.."
 export SOLDANO_API_URL=http://127.0.0.1:5099 SOLDANO_PING_HOST=127.0.0.1 MONO_IOMAP=all
 
-for project in 002_SOLDANO/src 001_RennoLin/src stubs/LicenseApiStub tests/SOLDANO.Tests tests/RennoLin.Tests; do
+for project in src/SOLDANO src/RennoLin stubs/LicenseApiStub tests/SOLDANO.Tests tests/RennoLin.Tests; do
     dotnet build "$project" -nologo -v q || exit 1
 done
 
